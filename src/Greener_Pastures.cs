@@ -72,6 +72,7 @@ namespace GreenerPastures
 				{
 					components.Dispose();
 				}
+				TrayIcon.Dispose();	//Mono's NotifyIcon does not join the container
 			}
 			base.Dispose( disposing );
 		}
@@ -505,6 +506,7 @@ namespace GreenerPastures
 		{
 			if (File.Exists(settingsFile))
 			{
+				camList.Clear();	//Mono raises Load again when the tray shows the window
 				StreamReader sr = new StreamReader(settingsFile);
 				string Line;
 				while ((Line = sr.ReadLine()) != null)
@@ -570,6 +572,7 @@ namespace GreenerPastures
 					sw = null;
 					globalMinutes = 1;
 					globalSeconds = 0;
+					globalSelectedCam = 0;
 				}
 			}
 			timer1.Interval = (int)getInterval();
