@@ -22,10 +22,10 @@ namespace GreenerPastures.Tests
 		public frmMain Main;
 		public List<string> Messages = new List<string>();
 		System.Windows.Forms.Timer answer = new System.Windows.Forms.Timer();
+		string home = Path.Combine(Path.GetTempPath(), "gp-" + Guid.NewGuid().ToString("N"));
 
 		public Desktop(string settings)
 		{
-			string home = Path.Combine(Path.GetTempPath(), "gp-" + Guid.NewGuid().ToString("N"));
 			Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", home);
 			if (settings != null)
 			{
@@ -121,6 +121,7 @@ namespace GreenerPastures.Tests
 			Pump(() => !Get<System.ComponentModel.BackgroundWorker>("backgroundWorker1").IsBusy);
 			answer.Dispose();
 			Main.Dispose();
+			Directory.Delete(home, true);
 		}
 	}
 
