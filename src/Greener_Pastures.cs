@@ -485,7 +485,7 @@ namespace GreenerPastures
 			mnuRCStart.Enabled = false;
 			mnuRCStop.Enabled = true;
 			timer1.Enabled = true;
-			backgroundWorker1.RunWorkerAsync();
+			RefreshSkycam();
 		}
 
 		private void mnuSettings_Click(object sender, System.EventArgs e)
@@ -689,9 +689,15 @@ namespace GreenerPastures
 
 		private void backgroundWorker1_DoWork(object sender, System.ComponentModel.DoWorkEventArgs e)
 		{
-			GetImage();
-			SetBackground();
-			EnableDropDown(true);
+			try
+			{
+				GetImage();
+				SetBackground();
+			}
+			finally
+			{
+				EnableDropDown(true);
+			}
 		}
 		delegate void SetCboCallback(bool enabled);
 		private void EnableDropDown(bool enabled)

@@ -125,12 +125,14 @@ namespace GreenerPastures.Tests
 		}
 	}
 
-	// Serves webcam pictures on 127.0.0.1: /<name>.<ext> is a picture of the size the name gives (e.g. /320x200.jpg).
+	// Serves webcam pictures on 127.0.0.1: /<name>.<ext> is a picture of the size the name gives (e.g. /320x200.jpg),
+	// after Delay milliseconds; any other name (e.g. /broken.jpg) is served empty, as a broken picture.
 	public class Webcams : IDisposable
 	{
 		HttpListener listener = new HttpListener();
 		public string Url;
 		public int Hits;
+		public int Delay;
 
 		public Webcams()
 		{
@@ -150,6 +152,8 @@ namespace GreenerPastures.Tests
 				HttpListenerContext c;
 				try { c = listener.GetContext(); } catch { return; }
 				string[] name = c.Request.Url.AbsolutePath.Trim('/').Split('.', 'x');
+				Thread.Sleep(Delay);
+				if (name.Length == 3)
 				using (Bitmap b = new Bitmap(int.Parse(name[0]), int.Parse(name[1])))
 				using (MemoryStream m = new MemoryStream())
 				{
