@@ -720,13 +720,13 @@ namespace GreenerPastures
 
 		private void mnuHelp_Click(object sender, System.EventArgs e)
 		{
-			string dllFile = Application.StartupPath + "\\GPHelp.txt";
+			string helpFile = Application.StartupPath + "\\GPHelp.txt";
 			string appFile = "c:\\windows\\notepad.exe";
 
-			if(File.Exists(dllFile) && File.Exists(appFile)){
+			if(File.Exists(helpFile) && File.Exists(appFile)){
 				System.Diagnostics.Process p = new System.Diagnostics.Process();
 				p.StartInfo.FileName = appFile;
-				p.StartInfo.Arguments = dllFile;            
+				p.StartInfo.Arguments = helpFile;            
 				p.Start();
 				return;
 			}
