@@ -551,11 +551,11 @@ namespace GreenerPastures
 			}
 			else	//File not found, see if special installer has initsettings.ini 
 			{
-				string usSettingsFile = Application.StartupPath + "\\initsettings.ini";
-				if (File.Exists(usSettingsFile))
+				string initSettingsFile = Application.StartupPath + "\\initsettings.ini";
+				if (File.Exists(initSettingsFile))
 				{
 					restoreWindow = true;
-					File.Move(usSettingsFile, settingsFile);
+					File.Move(initSettingsFile, settingsFile);
 					ReadSettings();
 
 				}
